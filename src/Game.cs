@@ -166,6 +166,7 @@ public class Game : MonoBehaviour {
 			GUI.DrawTexture(new Rect(Screen.width * 0.5f - metahotelTex.width * 0.5f * size,
 			                         Screen.height * 0.5f - metahotelTex.height * size * 0.5f + textScroll,
 			                         metahotelTex.width * size, metahotelTex.height * size), metahotelTex);
+			GUI.Label(new Rect(Screen.width * 0.5f - metahotelTex.width * 0.5f, Screen.height * 0.5f + metahotelTex.height * 0.5f + textScroll, metahotelTex.width, 50), guiFloorText);
 		}
 		else if(textScroll != 0)
 			textScroll = 0;

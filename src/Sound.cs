@@ -62,6 +62,7 @@ public class Sound : MonoBehaviour {
 
 	public void PlayNoise()
 	{
+		noiseSource.PlayOneShot( noise[ Random.Range(0, noise.Length) ] );
 	}
 
 	public void PlayGameOver()

@@ -146,7 +146,7 @@ public class Game : MonoBehaviour {
 			else
 			{
 				killScreen = true;
-				PlayerPrefs.SetString ("killScreen", "true");
+				PlayerPrefs.SetString (storyMode ? "storyKillScreen" : "killScreen", "true");
 			}
 	}
 	
@@ -171,7 +171,7 @@ public class Game : MonoBehaviour {
 		else if(textScroll != 0)
 			textScroll = 0;
 
-		if(PlayerPrefs.GetString ("killScreen") == "true")
+		if(PlayerPrefs.GetString (storyMode ? "storyKillScreen" : "killScreen") == "true")
 		{
 			if(GUI.Button(new Rect(Screen.width/2 - Screen.width * 0.25f/2 ,Screen.height/2 + Screen.height * 0.15f,Screen.width * 0.25f,Screen.height * 0.15f), "Replay"))
 			{
@@ -183,7 +183,7 @@ public class Game : MonoBehaviour {
 				
 					Application.LoadLevel("Main");
 					
-					PlayerPrefs.SetString ("killScreen", "false");
+					PlayerPrefs.SetString ("storyKillScreen", "false");
 				}
 				else
 				{

@@ -120,6 +120,11 @@ public class Jobs {
 		PlayerPrefs.SetInt("currentLevel", 60);
 		Play("Main");
 		Assert.Contains("Button Replay", Drawn);
+		PlayerPrefs.SetInt("currentStoryLevel", 2);
+		Play("Story", "click 400 150");
+		Assert.DoesNotContain("Button Replay", Drawn);
+		Assert.Equal(2, PlayerPrefs.GetInt("currentStoryLevel"));
+		Play("Main");
 		Run("click 400 150", "wait 0.1");
 		Assert.Equal(0, PlayerPrefs.GetInt("currentLevel"));
 		Assert.Contains("Label 1st FLOOR", Drawn);

@@ -287,6 +287,7 @@ public class Game : MonoBehaviour {
 				{
 					if(hoverChamber != null)
 						hoverChamber.Hover(false);
+					hoverChamber = null;
 			} else if( Physics.Raycast(ray, out hit, 99f, mainLayers) )
 				{
 				Chamber hitChamber = hit.collider.gameObject.GetComponent<Chamber>();

@@ -34,7 +34,7 @@ public class Sound : MonoBehaviour {
 		// one second ahead, which mutes tones for that second.
 		if(Time.time - 0.03f > lastToneTime)
 		{
-			int rand = Random.Range(0, scale.Length-1);
+			int rand = Random.Range(0, scale.Length);
 			GetComponent<AudioSource>().PlayOneShot( scale[ rand ] );
 			lastToneTime = Time.time;
 		}

@@ -20,6 +20,7 @@ public class Person : MonoBehaviour {
 
 	public void Init(bool isPlayer, Game inGame, Material normal, Material alert)
 	{
+		this.isPlayer = isPlayer;
 		origin = transform.position;
 		game = inGame;
 		normalMaterial = normal;

@@ -248,7 +248,7 @@ public class Game : MonoBehaviour {
 				if(!hit.collider.CompareTag("Person"))
 				{
 					
-					bool mouseLeft = Input.GetMouseButtonDown(0) ? true : false;
+					bool mouseLeft = Input.GetMouseButtonDown(0);
 					int switchLayer = switchChamber.SwitchType( mouseLeft );
 					sound.PlaySwitch();
 					turns++;
@@ -295,7 +295,7 @@ public class Game : MonoBehaviour {
 
 				if(hitChamber != hoverChamber && !personTag)
 				{
-					int hitLayer = hitChamber.Hover(true);
+					hitChamber.Hover(true);
 
 					if(hitChamber == null)
 					{

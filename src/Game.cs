@@ -218,8 +218,8 @@ public class Game : MonoBehaviour {
 			sound.PlayNoise();
 			// The gap is 0.3 s plus up to 10 - 0.5 per person seconds. With 4 people it falls
 			// between 0.3 and 8.3 s.
-			float localTime = 0.3f + Random.Range(0f, 10 - NUM_PERSONS * 0.5f);
-			timeOfNextNoise = Time.time + localTime;
+			float noiseDelay = 0.3f + Random.Range(0f, 10 - NUM_PERSONS * 0.5f);
+			timeOfNextNoise = Time.time + noiseDelay;
 		}	
 
 		if( Input.GetMouseButtonDown(0)
@@ -318,15 +318,15 @@ public class Game : MonoBehaviour {
 		int type = person[personToCheck].GetPersonType();
 		// The mask leaves out the checker's own type layer, so chambers of that type do not block
 		// the ray.
-		LayerMask mask2 = ~(1<<type);
+		LayerMask sightMask = ~(1<<type);
 
 		for(int i = 0; i < NUM_PERSONS; i ++)
 		{
 			if(i != personToCheck)
 			{
-				int type2 = person[i].GetPersonType();
+				int otherType = person[i].GetPersonType();
 				
-				if(type == type2)
+				if(type == otherType)
 				{
 					// The other person moves to layer 20 for the ray, so the mask, which leaves
 					// out its type, cannot skip it. It is restored below whether or not the ray
@@ -335,7 +335,7 @@ public class Game : MonoBehaviour {
 					
 					RaycastHit backHit;
 					Vector3 personDir = personTransform[i].position - personTransform[personToCheck].position;
-					if( Physics.Raycast(new Ray(personTransform[personToCheck].position, personDir), out backHit, 20f, mask2) )
+					if( Physics.Raycast(new Ray(personTransform[personToCheck].position, personDir), out backHit, 20f, sightMask) )
 					{
 						// Two people of one type see each other. Both are marked, isGameOver stops
 						// further checks, and GameOver resets the floor one second later.
@@ -349,7 +349,7 @@ public class Game : MonoBehaviour {
 							Invoke("GameOver", 1.0f);
 						}
 					}
-					personTransform[i].gameObject.layer = type2;
+					personTransform[i].gameObject.layer = otherType;
 				}
 			}
 		}
@@ -359,7 +359,7 @@ public class Game : MonoBehaviour {
 		// it was.
 		Vector3 goalDir = goalTransform.position - personTransform[personToCheck].position;
 		RaycastHit goalHit;
-		if( Physics.Raycast(new Ray(personTransform[personToCheck].position, goalDir), out goalHit, 30f, mask2) )
+		if( Physics.Raycast(new Ray(personTransform[personToCheck].position, goalDir), out goalHit, 30f, sightMask) )
 		{
 			if( goalHit.collider.gameObject.layer == 13 )
 				person[personToCheck].ToGoal( goalTransform.position );

@@ -5,13 +5,13 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of ../shared/DESIGN.md, then the rules they rest on, each on the host's own
+// One test for each thing the game does, then the rules they rest on, each on the host's own
 // scenes, from deleted PlayerPrefs. Tiles x 3, 6, 9 and 12 are screen x 250, 400, 550 and 700.
-public class Jobs {
+public class GameTests {
 
 	private readonly StringWriter output = new StringWriter();
 
-	public Jobs() {
+	public GameTests() {
 		PlayerPrefs.DeleteAll();
 		Console.SetOut(output);
 		Host.Register();
